@@ -179,6 +179,7 @@ namespace EmsMobileApp
 
         public static async void ReConnectSignalR()
         {
+            SignalRUrl = await EmsSetting.RetrieveHubUrl();
             await _hubConnectionService.ConnectToSignalR(true);
         }
     }

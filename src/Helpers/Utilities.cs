@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -110,6 +112,29 @@ namespace EmsMobileApp.Helpers
                 }
             }
         }
+        public static bool IsiOS()
+        {
+            return Device.RuntimePlatform == Device.iOS;
+        }
+
+        /// <summary>
+        /// Exception holds what the GET threw, and is null whenever the server answered.
+        /// </summary>
+        public static async Task<(HttpResponseMessage Response, Exception Exception)> DoGet(string url)
+        {
+            try
+            {
+                using (HttpClient client = new HttpClient())
+                {
+                    return (await client.GetAsync(url), null);
+                }
+            }
+            catch (Exception e)
+            {
+                return (null, e);
+            }
+        }
+
         public static bool IsEmptyUrl(string url)
         {
             if (string.IsNullOrEmpty(url))

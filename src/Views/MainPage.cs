@@ -10,14 +10,16 @@ namespace EmsMobileApp.Views
     /// </summary>
     public class MainPage : TabbedPage
     {
+        public string currentPageName = nameof(AlarmMonitorPage);
+
         public MainPage()
         {
             // The root page of your application
-            Page mainPage = new NavigationPage(new AlarmMonitorPage()) { Title = "Alarms", IconImageSource = Helpers.Utilities.IsiOS() ? "bellred.png" : "bell_red.png" };
+            Page mainPage = new AlarmMonitorPage() { Title = "Alarms", IconImageSource = Helpers.Utilities.IsiOS() ? "bellred.png" : "bell_red.png" };
             // The iOS and Android builds use different icon file names for the same tab.
-            Page historyPage = new NavigationPage(new HistoryListPage()) { Title = "History", IconImageSource = Helpers.Utilities.IsiOS() ? "historyblue.png" : "history_blue.png" };
-            Page settingPage = new NavigationPage(new EmsSettingPage()) { Title = "Device", IconImageSource = Helpers.Utilities.IsiOS() ? "scanblue.png" : "barcodeblue.png" };
-            Page infoPage = new NavigationPage(new InfoMenuPage(this)) { Title = "...", IconImageSource = "iconmore.png" };
+            Page historyPage = new HistoryListPage() { Title = "History", IconImageSource = Helpers.Utilities.IsiOS() ? "historyblue.png" : "history_blue.png" };
+            Page settingPage = new ScanPage() { Title = "Device", IconImageSource = Helpers.Utilities.IsiOS() ? "scanblue.png" : "barcodeblue.png" };
+            Page infoPage = new InfoMenuPage(this) { Title = "...", IconImageSource = "iconmore.png" };
             this.Children.Add(mainPage);
             this.Children.Add(historyPage);
             this.Children.Add(settingPage);
@@ -53,7 +55,7 @@ namespace EmsMobileApp.Views
         /// </summary>
         private void quitApp()
         {
-            ((IApplicationController)Application.Current).SendSleep();
+            Application.Current.SendSleep();
         }
 
         protected override void OnAppearing()
@@ -66,7 +68,7 @@ namespace EmsMobileApp.Views
             Device.InvokeOnMainThreadAsync(async () =>
             {
                 await Task.Delay(10);
-                if (String.IsNullOrEmpty(Model.EmsSetting.HubUrl))
+                if (Helpers.Utilities.IsEmptyUrl(await Model.EmsSetting.RetrieveHubUrl()))
                 {
                     await Navigation.PushAsync(new EmsSettingPage());
                 }
@@ -107,6 +109,7 @@ namespace EmsMobileApp.Views
 
         void OnPageChanged(object sender, EventArgs args)
         {
+            currentPageName = CurrentPage.GetType().Name;
         }
     }
 }

@@ -1,0 +1,27 @@
+// Stand-in for the Microsoft.AppCenter telemetry service, which no registry here serves. It sends
+// nothing anywhere.
+using System;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static void Start(string appSecret, params Type[] services)
+        {
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public class Analytics
+    {
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public class Crashes
+    {
+    }
+}

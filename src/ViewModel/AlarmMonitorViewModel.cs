@@ -3,6 +3,7 @@ using EmsMobileApp.ViewModel.Commands;
 using Plugin.LocalNotification;
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -10,6 +11,12 @@ namespace EmsMobileApp.ViewModel
 {
     public class AlarmMonitorViewModel : IAlarmMonitorViewModel
     {
+        /// <summary>
+        /// Refreshes may overlap (a hub push while the page appears); one at a time keeps one
+        /// stored row per alarm.
+        /// </summary>
+        private readonly SemaphoreSlim fetching = new SemaphoreSlim(1, 1);
+
         public AlarmMonitorCommand AlarmMonitorCommand { get; set; }
 
         public AlarmMonitorViewModel()
@@ -28,6 +35,19 @@ namespace EmsMobileApp.ViewModel
         /// since its last notice, and one the server no longer returns is deleted.
         /// </summary>
         public async Task<List<AlarmMonitor>> FetchAlarmList()
+        {
+            await fetching.WaitAsync();
+            try
+            {
+                return await SyncAlarmList();
+            }
+            finally
+            {
+                fetching.Release();
+            }
+        }
+
+        private async Task<List<AlarmMonitor>> SyncAlarmList()
         {
             var alarms = await AlarmMonitor.Get(App.MyId);
 

@@ -13,12 +13,14 @@ namespace EmsMobileApp.Tests
     {
         public const string AuthCode = "EMS-1234";
 
+        public static string Seed => Path.Combine(AppContext.BaseDirectory, "seed.json");
+
         public Server Server { get; private set; }
         public Phone Phone { get; private set; }
 
         public Ems(bool server = true)
         {
-            if (server) Server = Server.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            if (server) Server = Server.Start("http://127.0.0.1:0", Seed);
             Phone = new Phone();
             Phone.ExpectScreen("uuidEntry");
         }
@@ -60,6 +62,17 @@ namespace EmsMobileApp.Tests
                 Phone.Do("back").Do("tap emsButton").ExpectScreen("RegisterButton");
                 Phone.Do("tap RegisterButton").Expect("ALERT [Success]");
             }
+            Phone.Do("back").Do("back").Do("back").ExpectScreen("tabs:");
+            return this;
+        }
+
+        /// <summary>
+        /// From the main page: a new staff card id generated, saved and registered with the server.
+        /// </summary>
+        public Ems RegisterCard()
+        {
+            Login().Phone.Do("tap cardButton").Do("tap generateButton").Do("tap saveButton").Expect("ALERT [Success] Staff card saved");
+            Phone.Do("tap registerButton").Expect("ALERT [Success]");
             Phone.Do("back").Do("back").Do("back").ExpectScreen("tabs:");
             return this;
         }

@@ -109,7 +109,6 @@ namespace DeviceStandIn
                     var rowNames = Names(cell);
                     int before = list.Count;
                     if (cell is ViewCell vc && vc.View != null) Walk(vc.View, rowNames, $"{indent}  #{i} ", list);
-                    else if (cell is TextCell tc) list.Add(($"{indent}  #{i} TextCell: {Out.OneLine(tc.Text)} | {Out.OneLine(tc.Detail)}", tc));
                     if (list.Count == before) list.Add(($"{indent}  #{i} (row)", cell));
                 }
                 return;
@@ -124,14 +123,11 @@ namespace DeviceStandIn
             {
                 case Label l: return $"Label{n}: {Out.OneLine(l.FormattedText?.ToString() ?? l.Text)}";
                 case Entry e: return $"Entry{n}: {Out.OneLine(e.Text)}" + (e.IsReadOnly ? "  (read-only)" : "");
-                case Editor ed: return $"Editor{n}: {Out.OneLine(ed.Text)}";
                 case Switch s: return $"Switch{n}: {(s.IsToggled ? "on" : "off")}";
-                case CheckBox c: return $"CheckBox{n}: {(c.IsChecked ? "on" : "off")}";
                 case Picker p:
                     string item = p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(none)";
                     return $"Picker{n}: {item} (#{p.SelectedIndex} of {p.Items.Count}: {string.Join(", ", p.Items)})";
                 case ProgressBar pb: return $"ProgressBar{n}: {pb.Progress:0.00}";
-                case ActivityIndicator ai: return $"ActivityIndicator{n}: {(ai.IsRunning ? "running" : "stopped")}";
                 case Button b: return $"Button{n} ({(b.IsEnabled ? "enabled" : "disabled")}): {Out.OneLine(b.Text)}";
                 case ListView lv: return $"ListView{n}: {((ITemplatedItemsView<Cell>)lv).TemplatedItems.Count} rows";
                 case View v when name != null && !(v is Layout): return $"{v.GetType().Name}{n}";

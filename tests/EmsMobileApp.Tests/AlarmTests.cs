@@ -14,21 +14,22 @@ namespace EmsMobileApp.Tests
         public void AlarmsTab_ListsTheMonitorsAlarms_AndNotifiesANewOne_AgainAfterTheRepeatInterval()
         {
             using var ems = new Ems().Provision();
-            ems.Login().Phone.Do("tap emsButton").Do("type repeatAlertIntervalEntry 4").Do("tap saveButton").Expect("ALERT [Success]");
+            ems.Login().Phone.Do("tap emsButton").Do("type repeatAlertIntervalEntry 10").Do("tap saveButton").Expect("ALERT [Success]");
             ems.Phone.Do("back").Do("back").Do("back").ExpectScreen("tabs:");
             ems.Server.StartAlarm("TAG-A", "Nurse Call");
             ems.Phone.ExpectScreen("Nurse Call - WARD 2 LEVEL 2 ROOM 201 BED 1 PATIENT John Smith");
             ems.Phone.Do("notifications").Expect("[Nurse Call - WARD 2 LEVEL 2 ROOM 201 BED 1 PATIENT John Smith]  Floor 2 Room 201 Bed BED 1 Patient John Smith");
             ems.Phone.Do("open 0").Do("notifications").Expect("NOTIFICATIONS 0");
-            Thread.Sleep(4500);
+            Thread.Sleep(10000);
             ems.Phone.Do("tab 1").Do("tab 0").Do("notifications").Expect("NOTIFICATIONS 1");
         }
 
         [Fact]
-        public void AlarmsTab_AlertsTheServersError()
+        public void AlarmsAndHistoryTabs_AlertTheServersError()
         {
             using var ems = new Ems().Provision(register: false);
-            ems.Phone.Do("tab 1").Do("tab 0").Expect("ALERT [Attention] Device is not registered to a monitor");
+            ems.Phone.Do("tab 1").Expect("ALERT [Attention] Device is not registered to a monitor");
+            ems.Phone.Do("tab 0").Expect("ALERT [Attention] Device is not registered to a monitor");
         }
 
         [Fact]

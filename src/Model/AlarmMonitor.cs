@@ -57,13 +57,13 @@ namespace EmsMobileApp.Model
         /// <summary>
         /// These three fields carry error state from Get(uuid) and are not stored columns.
         /// </summary>
-        [NotMapped]
+        [Ignore]
         public string Code { get; set; }
         
-        [NotMapped]
+        [Ignore]
         public string Message { get; set; }
         
-        [NotMapped]
+        [Ignore]
         public bool IsError { get; set; }
 
         [NotMapped]

@@ -53,7 +53,7 @@ namespace EmsMobileApp.Model
 
         /// <summary>
         /// Being async void, callers cannot await this or observe its failures, and the result
-        /// object is never returned, so the error fields set in the catch are seen by nobody.
+        /// object is never returned; a failure is alerted from the catch.
         /// </summary>
         public static async void Scan(string nfcTagId)
         {
@@ -63,11 +63,11 @@ namespace EmsMobileApp.Model
                 try
                 {
                     // Only the EmsSetting table is created here; EmployeeSetting is read without
-                    // being created, so a missing table ends up in the catch below.
+                    // being created, so a missing table ends up in the catch below and is alerted.
                     conn.CreateTable<EmsSetting>();
 
                     // If either settings row is absent, FirstOrDefault yields null and the next
-                    // line throws, which lands in the catch with no alert shown.
+                    // line throws, which lands in the catch and is alerted.
                     var crlSetting = conn.Table<EmsSetting>().FirstOrDefault();
                     var empSetting = conn.Table<EmployeeSetting>().FirstOrDefault();
 
@@ -134,6 +134,10 @@ namespace EmsMobileApp.Model
                     result.Code = "500";
                     result.Message = e.Message;
                     result.IsError = true;
+                    await Device.InvokeOnMainThreadAsync(async () =>
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Attention", $"Alarm was not dropped, {e.Message}", "Ok");
+                    });
                 }
 
             }

@@ -106,8 +106,9 @@ namespace EmsMobileApp.Model
                     {
                         throw new Exception();
                     }
-                    // The server answers with a JSON array, and only its first element is used.
-                    res = JsonConvert.DeserializeObject<List<RegisterResult>>(response).FirstOrDefault();
+                    // The server answers with a JSON array, and only its first element is used; an
+                    // empty array is an error.
+                    res = JsonConvert.DeserializeObject<List<RegisterResult>>(response).FirstOrDefault() ?? throw new Exception("Empty answer");
                 }
 
             }

@@ -48,9 +48,9 @@ namespace EmsMobileApp.Model
                         var contentString = await response.Content.ReadAsStringAsync();
                         if (contentString == null) { throw new Exception(); }
 
-                        // An empty array gives null from FirstOrDefault, so a null EmsRegister can
-                        // be returned without IsError ever being set.
-                        result = JsonConvert.DeserializeObject<List<EmsRegister>>(contentString).FirstOrDefault();
+                        // An empty array gives null from FirstOrDefault, which is reported as an
+                        // error below.
+                        result = JsonConvert.DeserializeObject<List<EmsRegister>>(contentString).FirstOrDefault() ?? throw new Exception("Empty answer");
                     }
                 }
                 catch (Exception e)

@@ -64,7 +64,8 @@ namespace EmsMobileApp.Services
                     // state changes no longer trigger reconnects for this service.
                     _hubConnection.Reconnected -= OnReconnectedHandler;
 
-                    // The old connection is not stopped here, only released.
+                    // The old connection is stopped, so it no longer receives pushes, then released.
+                    _hubConnection.Stop();
                     _hubConnection = null;
                     _proxy = null;
                 }

@@ -319,7 +319,8 @@ namespace EmsMobileApp.ViewModel
         public async void UpdateSettings(string nfcTagId)
         {
             // Callers of this async void method cannot await it or observe failures. Exceptions
-            // end in the catch below and are not reported.
+            // end in the catch below, which alerts them and starts the countdown like the other
+            // failure paths.
             try
             {
                 // Hiding the bar makes a running countdown stop at its next tick, so an earlier
@@ -362,9 +363,13 @@ namespace EmsMobileApp.ViewModel
                 LastAlarm = scanValue.LastAlarm;
                 ImageUrl = scanValue.ImageUrl;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await Device.InvokeOnMainThreadAsync(async () =>
+                {
+                    await App.Current.MainPage.DisplayAlert("Attention", ex.Message, "Ok");
+                });
+                StartTimer();
             }
         }
 

@@ -254,10 +254,11 @@ namespace EmsMobileApp.ViewModel
             var result = await Model.LogEnable.Update(LogEnable);
 
             // A result of zero or less is treated as a failed save, and the switch is flipped back
-            // to its previous value.
+            // to its previous value without saving again.
             if (result <= 0)
             {
-                IsLogEnabled = !IsLogEnabled;
+                isLogEnabled = !isLogEnabled;
+                OnPropertyChanged(nameof(IsLogEnabled));
             }
         }
     }

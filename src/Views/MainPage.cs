@@ -51,11 +51,12 @@ namespace EmsMobileApp.Views
         }
 
         /// <summary>
-        /// This raises the application's sleep lifecycle event. It does not end the process.
+        /// This raises the application's sleep lifecycle event, then asks the platform to close the app.
         /// </summary>
         private void quitApp()
         {
             Application.Current.SendSleep();
+            Application.Current.Quit();
         }
 
         protected override void OnAppearing()

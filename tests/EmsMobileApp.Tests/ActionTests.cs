@@ -1,4 +1,7 @@
+using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
+using EmsMobileApp.ViewModel;
 using Xunit;
 
 namespace EmsMobileApp.Tests
@@ -52,6 +55,19 @@ namespace EmsMobileApp.Tests
             ems.Phone.Do("pick filterPicker 0").Do("tap filterButton").ExpectScreen("Exception occurred on hubConnection Start");
             ems.Phone.Do("tap clearButton").Expect("ALERT [Success] Log cleaned");
             ems.Phone.ExpectScreen("logListView: 0 rows");
+        }
+
+        [Fact]
+        public async Task LogSwitch_WhoseSaveFails_FlipsBackOnce()
+        {
+            App.DatabaseLocation = Path.Combine(Directory.CreateTempSubdirectory("ems-log-").FullName, "ems.db3");
+            var viewModel = new UserLogViewModel(); // Id 0 is no row's, so the save changes nothing
+            int changes = 0;
+            viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(UserLogViewModel.IsLogEnabled)) changes++; };
+            viewModel.IsLogEnabled = true;
+            await Task.Delay(2000);
+            Assert.False(viewModel.IsLogEnabled);
+            Assert.Equal(2, changes);
         }
     }
 }

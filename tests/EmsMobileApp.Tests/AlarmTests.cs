@@ -106,6 +106,8 @@ namespace EmsMobileApp.Tests
             ems.Phone.Do("scan TAG-B").Expect("ALERT [Warning] Staff card is not registered");
             ems.RegisterCard().Phone.Do("tab 0").Do("scan TAG-B").Expect("ALERT [Success] Alarm dropped successfully");
             ems.Phone.ExpectScreen("alarmListView: 0 rows");
+            ems.Server.Stop();
+            ems.Phone.Do("tab 3").Do("scan TAG-B").Expect("ALERT [Attention] Alarm was not dropped, Connection refused");
         }
 
         [Fact]

@@ -61,6 +61,7 @@ namespace EmsMobileApp.Tests
             ems.Phone.Do("back").ExpectScreen("tabs:");
             ems.Phone.Do("back").Expect("ALERT [Exit] Do you want to exit the App? [Yes/No]");
             ems.Phone.Expect("APP SLEEP");
+            ems.Phone.Expect("APP QUIT requested");
         }
 
         [Fact]

@@ -128,9 +128,7 @@ namespace EmsMobileApp.Model
 
             if (result > 0)
             {
-                {
-                    return alarm.Id;
-                }
+                return alarm.Id;
             }
 
             return 0;
@@ -176,7 +174,7 @@ namespace EmsMobileApp.Model
                     (r.Floor == alarm.Floor || alarm.Floor == null) &&
                     (r.DepartmentName == alarm.DepartmentName || alarm.DepartmentName == null)
                     ).ConfigureAwait(false),
-                3) > 0 ? true : false;
+                3) > 0;
         }
 
         /// <summary>

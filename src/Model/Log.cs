@@ -61,9 +61,8 @@ namespace EmsMobileApp.Model
         public static async Task<int> Insert(Log log)
         {
             SQLiteAsyncConnection conn = await GetDatabaseConnection<Log>().ConfigureAwait(false);
-            // The cast to object selects the non-generic InsertAsync overload; the result is the
-            // inserted row count.
-            return await AttemptAndRetry<int>(async () => await conn.InsertAsync((object)log).ConfigureAwait(false), 3);
+            // The result is the inserted row count.
+            return await AttemptAndRetry(async () => await conn.InsertAsync(log).ConfigureAwait(false), 3);
         }
     }
 

@@ -95,11 +95,10 @@ namespace EmsMobileApp.Model
                 return false;
             }
             var conn = await GetDatabaseConnection<User>().ConfigureAwait(false);
-            var _user = await AttemptAndRetry(async () => {
+            var user = await AttemptAndRetry(async () => {
                 return await conn.Table<User>().FirstOrDefaultAsync().ConfigureAwait(false);
             }, 3);
 
-            var user = _user;
             if (user != null)
             {
                 user.Password = password;

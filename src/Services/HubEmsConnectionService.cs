@@ -167,7 +167,7 @@ namespace EmsMobileApp.Services
             // Fire-and-forget: waits RECONNECT_PERIOD_SECONDS (5 s) then rebuilds the connection
             // with dismissCurrentConnection true, so a lost link retries every 5 s until it
             // connects.
-            var t = Task.Factory.StartNew( // intentionally not using await - this is running in thread due to CancellationToken here
+            Task.Factory.StartNew( // intentionally not using await - this is running in thread due to CancellationToken here
                 async () =>
                 {
                     await Task.Delay(TimeSpan.FromSeconds(RECONNECT_PERIOD_SECONDS), token);

@@ -89,7 +89,7 @@ namespace EmsMobileApp.Views
             if (Model.EmsConfiguration.IsHttps())
             {
                 string url = Model.EmsConfiguration.GetBaseUrl() + "/Api/Values/mobileConfigTest";
-                var response = await Helpers.Utilities.DoGet(url); ;
+                var response = await Helpers.Utilities.DoGet(url);
                 if (response.Exception != null)
                 {
                     // The await above may resume off the UI thread, so the alert and navigation

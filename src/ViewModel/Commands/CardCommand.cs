@@ -19,7 +19,7 @@ namespace EmsMobileApp.ViewModel.Commands
         {
             // A null parameter casts to null and disables the command. A parameter of another type
             // throws InvalidCastException.
-            var setting = (EmsMobileApp.Model.EmployeeSetting)parameter;
+            var setting = (EmployeeSetting)parameter;
 
             if (setting == null)
             {

@@ -140,7 +140,7 @@ namespace EmsMobileApp.Helpers
             if (string.IsNullOrEmpty(url))
                 return true;
 
-            if (url.Equals("http://"))
+            if (url.Equals(Constants.DEFAULT_URL))
                 return true;
 
             return false;

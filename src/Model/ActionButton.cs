@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using EmsMobileApp.Database;
+using EmsMobileApp.Helpers;
 using SQLite;
 
 namespace EmsMobileApp.Model
@@ -51,33 +52,33 @@ namespace EmsMobileApp.Model
 
                 ActionButton btn1 = new ActionButton
                 {
-                    Name = "Button 1",
-                    Color = "#ffbb0f",
-                    Url = "http://"
+                    Name = Constants.DEFAULT_BUTTON_1_NAME,
+                    Color = Constants.DEFAULT_BUTTON_1_COLOR,
+                    Url = Constants.DEFAULT_URL
                 };
                 actionButtons.Add(btn1);
 
                 ActionButton btn2 = new ActionButton
                 {
-                    Name = "Button 2",
-                    Color = "#32e335",
-                    Url = "http://"
+                    Name = Constants.DEFAULT_BUTTON_2_NAME,
+                    Color = Constants.DEFAULT_BUTTON_2_COLOR,
+                    Url = Constants.DEFAULT_URL
                 };
                 actionButtons.Add(btn2);
 
                 ActionButton btn3 = new ActionButton
                 {
-                    Name = "Button 3",
-                    Color = "#fc5426",
-                    Url = "http://"
+                    Name = Constants.DEFAULT_BUTTON_3_NAME,
+                    Color = Constants.DEFAULT_BUTTON_3_COLOR,
+                    Url = Constants.DEFAULT_URL
                 };
                 actionButtons.Add(btn3);
 
                 ActionButton btn4 = new ActionButton
                 {
-                    Name = "Button 4",
-                    Color = "#407cff",
-                    Url = "http://"
+                    Name = Constants.DEFAULT_BUTTON_4_NAME,
+                    Color = Constants.DEFAULT_BUTTON_4_COLOR,
+                    Url = Constants.DEFAULT_URL
                 };
                 actionButtons.Add(btn4);
 
@@ -98,19 +99,19 @@ namespace EmsMobileApp.Model
                         // Only the first four rows get a colour; later rows are saved unchanged.
                         if(idx == 0)
                         {
-                            item.Color = "#ffbb0f";
+                            item.Color = Constants.DEFAULT_BUTTON_1_COLOR;
                         }
                         else if(idx == 1)
                         {
-                            item.Color = "#32e335";
+                            item.Color = Constants.DEFAULT_BUTTON_2_COLOR;
                         }
                         else if(idx == 2)
                         {
-                            item.Color = "#fc5426";
+                            item.Color = Constants.DEFAULT_BUTTON_3_COLOR;
                         }
                         else if(idx == 3)
                         {
-                            item.Color = "#407cff";
+                            item.Color = Constants.DEFAULT_BUTTON_4_COLOR;
                         }
                         await conn.UpdateAsync(item);
                         idx += 1;

@@ -55,7 +55,7 @@ namespace EmsMobileApp.Model
             {
                 var setting = new EmployeeSetting()
                 {
-                    CardId = "000000"
+                    CardId = Constants.DEFAULT_EMPLOYEE_CARD
                 };
 
                 // The insert gives the seed object its Id through AutoIncrement.
@@ -275,15 +275,15 @@ namespace EmsMobileApp.Model
             {
                 var setting = new EmsSetting()
                 {
-                    UrlHub = "http://",
-                    UrlRegister = "http://",
-                    UrlCancelAlarm = "http://",
-                    UrlMonitorAlarm = "http://",
-                    UrlMonitorHistory = "http://",
-                    UrlScan = "http://",
-                    UrlRegisterClient = "http://",
-                    AuthCode = "AuthCode",
-                    RepeatAlertInterval = 15
+                    UrlHub = Constants.DEFAULT_URL,
+                    UrlRegister = Constants.DEFAULT_URL,
+                    UrlCancelAlarm = Constants.DEFAULT_URL,
+                    UrlMonitorAlarm = Constants.DEFAULT_URL,
+                    UrlMonitorHistory = Constants.DEFAULT_URL,
+                    UrlScan = Constants.DEFAULT_URL,
+                    UrlRegisterClient = Constants.DEFAULT_URL,
+                    AuthCode = Constants.DEFAULT_EMS_AUTH_CODE,
+                    RepeatAlertInterval = Constants.DEFAULT_REPEAT_ALERT_INTERVAL_SECONDS
                 };
 
                 await AttemptAndRetry(async () => await conn.InsertAsync(setting).ConfigureAwait(false));
@@ -296,7 +296,7 @@ namespace EmsMobileApp.Model
             // stored. This mutates the caller's object.
             if (setting.RepeatAlertInterval <= 0)
             {
-                setting.RepeatAlertInterval = 15;
+                setting.RepeatAlertInterval = Constants.DEFAULT_REPEAT_ALERT_INTERVAL_SECONDS;
             }
             var conn = await GetDatabaseConnection<EmsSetting>().ConfigureAwait(false);
             return await AttemptAndRetry(async () => await conn.UpdateAsync(setting).ConfigureAwait(false));
@@ -336,7 +336,7 @@ namespace EmsMobileApp.Model
             // Also rewrites the caller's object, so it ends up holding the value actually saved.
             if (setting.RepeatAlertInterval <= 0)
             {
-                setting.RepeatAlertInterval = 15;
+                setting.RepeatAlertInterval = Constants.DEFAULT_REPEAT_ALERT_INTERVAL_SECONDS;
             }
             current.RepeatAlertInterval = setting.RepeatAlertInterval;
             // Update applies the interval rule again, which has no further effect here.

@@ -42,7 +42,7 @@ namespace EmsMobileApp.Model
             if (existing == 0)
             {
                 var model = new Provision();
-                model.Url = "http://";
+                model.Url = Constants.DEFAULT_URL;
                 await AttemptAndRetry(async () => {
                     return await conn.InsertAsync(model).ConfigureAwait(false);
                 }, 3);

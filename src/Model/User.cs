@@ -50,8 +50,8 @@ namespace EmsMobileApp.Model
             if (existing == 0)
             {
                 var model = new User();
-                model.Password = "123456";
-                model.PasswordConfirm = "123456";
+                model.Password = Constants.DEFAULT_USER_PASSWORD;
+                model.PasswordConfirm = Constants.DEFAULT_USER_PASSWORD;
                 await AttemptAndRetry(async () => {
                     return await conn.InsertAsync(model).ConfigureAwait(false);
                 }, 3);

@@ -1,3 +1,4 @@
+using EmsMobileApp.Helpers;
 using EmsMobileApp.Model;
 using System;
 using System.Windows.Input;
@@ -29,7 +30,7 @@ namespace EmsMobileApp.ViewModel.Commands
                 return false;
             }
 
-            if (string.IsNullOrEmpty(action.Url) || action.Url.Equals("http://"))
+            if (string.IsNullOrEmpty(action.Url) || action.Url.Equals(Constants.DEFAULT_URL))
             {
                 return false;
             }

@@ -68,13 +68,13 @@ namespace EmsMobileApp.Model
 
                     // If either settings row is absent, FirstOrDefault yields null and the next
                     // line throws, which lands in the catch and is alerted.
-                    var crlSetting = conn.Table<EmsSetting>().FirstOrDefault();
+                    var emsSetting = conn.Table<EmsSetting>().FirstOrDefault();
                     var empSetting = conn.Table<EmployeeSetting>().FirstOrDefault();
 
                     // Query values are concatenated without URL encoding, so a tag or card id
                     // holding '&' or '=' changes the query sent.
-                    var url = Utilities.UrlCombine(crlSetting.UrlCancelAlarm,
-                        "?authCode=" + crlSetting.AuthCode +
+                    var url = Utilities.UrlCombine(emsSetting.UrlCancelAlarm,
+                        "?authCode=" + emsSetting.AuthCode +
                         "&nfcTag=" + nfcTagId +
                         "&staffCardId=" + empSetting.CardId +
                         "&uuid=" + App.MyId + "&cmd=disalarm"

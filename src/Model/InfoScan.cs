@@ -40,11 +40,11 @@ namespace EmsMobileApp.Model
                 try
                 {
                     conn.CreateTable<EmsSetting>();
-                    var crlSetting = conn.Table<EmsSetting>().FirstOrDefault();
+                    var emsSetting = conn.Table<EmsSetting>().FirstOrDefault();
 
                     // The tag id and auth code are concatenated unencoded into the query.
-                    var url = Utilities.UrlCombine(crlSetting.UrlScan,
-                        "?authCode=" + crlSetting.AuthCode +
+                    var url = Utilities.UrlCombine(emsSetting.UrlScan,
+                        "?authCode=" + emsSetting.AuthCode +
                         "&nfcTag=" + nfcTagId +
                         "&uuid=" + App.MyId);
 

@@ -83,13 +83,13 @@ namespace EmsMobileApp.Model
                     {
                         throw new Exception(response.ReasonPhrase);
                     }
-                    var responseControl = await response.Content.ReadAsStringAsync();
-                    if (responseControl == null)
+                    var contentString = await response.Content.ReadAsStringAsync();
+                    if (contentString == null)
                     {
                         throw new Exception();
                     }
 
-                    result = JsonConvert.DeserializeObject<EmsProvisionResponse>(responseControl);
+                    result = JsonConvert.DeserializeObject<EmsProvisionResponse>(contentString);
                 }
             }
             catch (Exception ex)

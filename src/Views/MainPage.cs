@@ -15,14 +15,14 @@ namespace EmsMobileApp.Views
         public MainPage()
         {
             // The root page of your application
-            Page mainPage = new AlarmMonitorPage() { Title = "Alarms", IconImageSource = Helpers.Utilities.IsiOS() ? "bellred.png" : "bell_red.png" };
+            Page alarmPage = new AlarmMonitorPage() { Title = "Alarms", IconImageSource = Helpers.Utilities.IsiOS() ? "bellred.png" : "bell_red.png" };
             // The iOS and Android builds use different icon file names for the same tab.
             Page historyPage = new HistoryListPage() { Title = "History", IconImageSource = Helpers.Utilities.IsiOS() ? "historyblue.png" : "history_blue.png" };
-            Page settingPage = new ScanPage() { Title = "Device", IconImageSource = Helpers.Utilities.IsiOS() ? "scanblue.png" : "barcodeblue.png" };
+            Page scanPage = new ScanPage() { Title = "Device", IconImageSource = Helpers.Utilities.IsiOS() ? "scanblue.png" : "barcodeblue.png" };
             Page infoPage = new InfoMenuPage(this) { Title = "...", IconImageSource = "iconmore.png" };
-            this.Children.Add(mainPage);
+            this.Children.Add(alarmPage);
             this.Children.Add(historyPage);
-            this.Children.Add(settingPage);
+            this.Children.Add(scanPage);
             this.Children.Add(infoPage);
         }
 

@@ -21,7 +21,13 @@ namespace EmsMobileApp.Tests
             ems.Phone.Do("notifications").Expect("[Nurse Call - WARD 2 LEVEL 2 ROOM 201 BED 1 PATIENT John Smith]  Floor 2 Room 201 Bed BED 1 Patient John Smith");
             ems.Phone.Do("open 0").Do("notifications").Expect("NOTIFICATIONS 0");
             Thread.Sleep(10000);
-            ems.Phone.Do("tab 1").Do("tab 0").Do("notifications").Expect("NOTIFICATIONS 1");
+            ems.Phone.Do("tab 1").Do("tab 0");
+            // The refresh that tab 0 starts may still be running, so the count is asked again.
+            for (var tries = 0; !ems.Phone.Do("notifications").Expect("NOTIFICATIONS ").Contains("NOTIFICATIONS 1"); tries++)
+            {
+                Assert.True(tries < 20, "no repeated notification");
+                Thread.Sleep(500);
+            }
         }
 
         [Fact]
